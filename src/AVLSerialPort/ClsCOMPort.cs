@@ -9,6 +9,11 @@ using System.Timers;
 
 namespace AVLSerialPort
 {
+	public delegate void DeleUpgradeStepForward(int total,int current,string info);
+	public delegate void DeleUpgradeFinished();
+	public delegate void DeleGetModemID(string modemid);
+	public delegate void DeleIniSuccess(string modemid);
+
 	public class ClsCOMPort
 	{
 		protected enum EnumUpgradeVersion:int
@@ -508,7 +513,7 @@ namespace AVLSerialPort
 									else if(m_updVersion == EnumUpgradeVersion.SIM340AVL)
 										m_UpgradeStepForward(ClsModule.g_strUpgradeInfoSIM340AVL.Length,i,"00000000");
 									else if(m_updVersion == EnumUpgradeVersion.SKYTELAVL)
-										m_UpgradeStepForward(ClsModule.g_strUpgradeInfoSelbevioAVL.Length,i,"00000000");
+										m_UpgradeStepForward(ClsModule.g_strUpgradeInfoSkytelAVL.Length,i,"00000000");
 									else if(m_updVersion == EnumUpgradeVersion.PT3)
 										m_UpgradeStepForward(ClsModule.g_strUpgradeInfoPT3.Length,i,"00000000");
 									else if(m_updVersion == EnumUpgradeVersion.SIM340VT05)
@@ -584,7 +589,7 @@ namespace AVLSerialPort
 				if( m_TextBox.Text.Length > 20120 )
 					m_TextBox.Text = "";
 				
-				str = str.Replace("\n","\r\n");		
+				str = str.Replace("\r\n","\n").Replace("\n","\r\n");		
 
 				//判断是否是\r\n结尾
 				int intIndex = str.LastIndexOf("\r\n");
@@ -622,7 +627,7 @@ namespace AVLSerialPort
 			else if(m_updVersion == EnumUpgradeVersion.SIM340AVL)
 				strUpgrade = ClsModule.g_strUpgradeInfoSIM340AVL[intLine];
 			else if(m_updVersion == EnumUpgradeVersion.SKYTELAVL)
-				strUpgrade = ClsModule.g_strUpgradeInfoSelbevioAVL[intLine];
+				strUpgrade = ClsModule.g_strUpgradeInfoSkytelAVL[intLine];
 			else if(m_updVersion == EnumUpgradeVersion.PT3)
 				strUpgrade = ClsModule.g_strUpgradeInfoPT3[intLine];
 			else if(m_updVersion == EnumUpgradeVersion.SIM340VT05)

@@ -250,6 +250,29 @@ namespace AVLSerialPort
 		}
 
 		/// <summary>
+		/// Reads an upgrade image, one entry per non-blank line of hex text, with the leading ':'
+		/// of an Intel HEX line dropped. A file that is gone leaves the array null.
+		/// </summary>
+		public static void ReadUpgradeFile(string strfilepath, out string[] strUpgradeInfo)
+		{
+			strUpgradeInfo = null;
+			if(!File.Exists(strfilepath))
+				return;
+
+			System.Collections.ArrayList alLines = new System.Collections.ArrayList();
+			StreamReader sr = new StreamReader(strfilepath);
+			string strLine;
+			while((strLine = sr.ReadLine()) != null)
+			{
+				strLine = strLine.Trim().TrimStart(':');
+				if(strLine.Length > 0)
+					alLines.Add(strLine);
+			}
+			sr.Close();
+			strUpgradeInfo = (string[])alLines.ToArray(typeof(string));
+		}
+
+		/// <summary>
 		/// True when the text holds at least one character from U+4E00 to U+9FA5, the main CJK
 		/// ideograph block. Empty text gives false, and null throws ArgumentNullException.
 		/// </summary>

@@ -3,7 +3,7 @@ using System.Resources;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using WeifenLuo.WinFormsUI;
+using WeifenLuo.WinFormsUI.Docking;
 
 namespace AVLSerialPort
 {

@@ -1,0 +1,172 @@
+// Stand-in for Microsoft's MSComm ActiveX control (MSCommLib), which can't be had here. It holds
+// only the members ClsCOMPort calls and talks to the port's device file: CommPort n is the path
+// in the environment variable COMn (for example COM1=/tmp/avl/A), else /dev/ttyS(n-1). A reader
+// thread fills the input buffer; the line settings, handshaking and buffer sizes are kept but a
+// device file needs none of them, and Input always hands on text.
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Runtime.InteropServices;
+
+namespace MSCommLib
+{
+	public enum HandshakeConstants
+	{
+		comNone = 0,
+		comXOnXoff = 1,
+		comRTS = 2,
+		comRTSXOnXOff = 3
+	}
+
+	public enum InputModeConstants
+	{
+		comInputModeText = 0,
+		comInputModeBinary = 1
+	}
+
+	public class MSComm
+	{
+		private const int PORTNOTEXIST = -2146820286;
+		private static readonly Encoding m_Encoding = Encoding.GetEncoding(28591);
+
+		private FileStream m_Stream;
+		private Thread m_Reader;
+		private StringBuilder m_sbInput = new StringBuilder();
+
+		public bool RTSEnable;
+		public bool DTREnable;
+		public short InBufferSize;
+		public short OutBufferSize;
+		public short RThreshold;
+		public short OutBufferCount;
+		public HandshakeConstants Handshaking;
+		public bool NullDiscard;
+		public InputModeConstants InputMode;
+		public short CommPort;
+		public string Settings;
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct PollFd
+		{
+			public int fd;
+			public short events;
+			public short revents;
+		}
+
+		[DllImport("libc")]
+		private static extern int poll([In, Out] PollFd[] fds, uint nfds, int timeout);
+
+		public bool PortOpen
+		{
+			get
+			{
+				return m_Stream != null;
+			}
+			set
+			{
+				if(value && m_Stream == null)
+				{
+					string strDevice = Environment.GetEnvironmentVariable("COM" + CommPort);
+					if(strDevice == null)
+						strDevice = "/dev/ttyS" + (CommPort - 1);
+					try
+					{
+						m_Stream = new FileStream(strDevice, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+					}
+					catch(IOException)
+					{
+						throw new COMException("Port not exist: " + strDevice, PORTNOTEXIST);
+					}
+					m_Reader = new Thread(new ThreadStart(ReadDevice));
+					m_Reader.IsBackground = true;
+					m_Reader.Start();
+				}
+				else if(!value && m_Stream != null)
+				{
+					FileStream fs = m_Stream;
+					m_Stream = null;
+					m_Reader.Join();
+					fs.Close();
+					lock(m_sbInput)
+						m_sbInput.Length = 0;
+				}
+			}
+		}
+
+		public short InBufferCount
+		{
+			get
+			{
+				lock(m_sbInput)
+					return (short)Math.Min(m_sbInput.Length, short.MaxValue);
+			}
+		}
+
+		/// <summary>
+		/// What arrived since the last read.
+		/// </summary>
+		public object Input
+		{
+			get
+			{
+				lock(m_sbInput)
+				{
+					string str = m_sbInput.ToString();
+					m_sbInput.Length = 0;
+					return str;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes a string or a byte array.
+		/// </summary>
+		public object Output
+		{
+			set
+			{
+				if(m_Stream == null)
+					throw new InvalidOperationException("Port is closed");
+				byte[] byt = value as byte[];
+				if(byt == null)
+					byt = m_Encoding.GetBytes(value.ToString());
+				m_Stream.Write(byt, 0, byt.Length);
+				m_Stream.Flush();
+			}
+		}
+
+		private void ReadDevice()
+		{
+			FileStream fs = m_Stream;
+			PollFd[] fds = new PollFd[1];
+			fds[0].fd = (int)fs.SafeFileHandle.DangerousGetHandle();
+			fds[0].events = 1;	// POLLIN
+			byte[] byt = new byte[4096];
+			while(m_Stream == fs)
+			{
+				if(poll(fds, 1, 100) <= 0)
+					continue;
+				int intRead = 0;
+				try
+				{
+					intRead = fs.Read(byt, 0, byt.Length);
+				}
+				catch(IOException)
+				{
+				}
+				// A far end that has gone away reads as an error or as nothing.
+				if(intRead <= 0)
+				{
+					Thread.Sleep(100);
+					continue;
+				}
+				string str = m_Encoding.GetString(byt, 0, intRead);
+				if(NullDiscard)
+					str = str.Replace("\0", "");
+				lock(m_sbInput)
+					m_sbInput.Append(str);
+			}
+		}
+	}
+}
