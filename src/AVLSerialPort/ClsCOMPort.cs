@@ -247,7 +247,7 @@ namespace AVLSerialPort
 				m_strReceived = "";
 				// m_intIniIndex is incremented before use, so the caller must set it one below the
 				// first entry to send, and sending stops at the last entry.
-				if(m_intIniIndex < m_strIniPort.Length )
+				if(m_intIniIndex < m_strIniPort.Length-1 )
 				{
 					m_intIniIndex++;
 					COMPortOutput( m_strIniPort[m_intIniIndex] );
@@ -258,6 +258,18 @@ namespace AVLSerialPort
 				m_bolIniNow = false;
 				m_bolIniSuccess = false;
 			}
+		}
+		/// <summary>
+		/// Sends the commands one at a time, each after the OK of the one before; the last OK
+		/// raises IniSuccess.
+		/// </summary>
+		public void StartIniPort(string[] strIniPort)
+		{
+			m_strIniPort = strIniPort;
+			m_intIniIndex = -1;
+			m_bolIniSuccess = false;
+			m_bolIniNow = true;
+			IniPort();
 		}
 		protected void IniPort()
 		{
@@ -282,6 +294,9 @@ namespace AVLSerialPort
 		}
 		public void SendGetModemIDCommand()
 		{			
+			// Text left from earlier replies, such as an ERROR, must not end this query.
+			m_strLeft="";
+			m_strReceived="";
 			m_bolGetModemIDNow=true;			
 			// The plain query form is used because the parameter-query form is not accepted by
 			// SIM340 modules.
@@ -323,6 +338,8 @@ namespace AVLSerialPort
 								if(m_IniSuccess!=null)m_IniSuccess(m_modemid);
 							}
 						}	
+						else
+							ContinueIniPort();
 					}
 					else
 						HandleData();
@@ -374,6 +391,7 @@ namespace AVLSerialPort
 							string strReturnModemID=m_strReceived.Substring(Temp_int+"AT$GSN\r\n"
 								.Length,
 								Temp_int2-Temp_int-"AT$GSN\r\n".Length).Replace("\r\n","");								
+							m_modemid = strReturnModemID;
 							if(m_GetModemID!=null)
 								m_GetModemID(strReturnModemID);							
 							m_strLeft="";

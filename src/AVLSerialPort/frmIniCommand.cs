@@ -132,7 +132,7 @@ namespace AVLSerialPort
 			System.IO.StreamWriter sw = new System.IO.StreamWriter(strfilepath);
 			sw.Write(this.txtIniCommand.Text);
 			sw.Close();
-			this.Hide();
+			this.Visible = false;	// DockContent.Hide acts only inside a DockPanel
 
 			m_boleditnotsaved = false;
 		}

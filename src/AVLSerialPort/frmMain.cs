@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.IO;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -17,6 +19,10 @@ namespace AVLSerialPort
 		private System.Windows.Forms.MenuItem menuClosePort;
 		private System.Windows.Forms.MenuItem menuSettings;
 		private System.Windows.Forms.MenuItem menuExit;
+		private System.Windows.Forms.MenuItem menuModem;
+		private System.Windows.Forms.MenuItem menuGetModemID;
+		private System.Windows.Forms.MenuItem menuInitialize;
+		private System.Windows.Forms.MenuItem menuIniCommand;
 		private System.Windows.Forms.TextBox txtCommand;
 		private System.Windows.Forms.Button butSend;
 		private System.Windows.Forms.StatusBar statusBar1;
@@ -27,6 +33,8 @@ namespace AVLSerialPort
 			this.Bounds = ClsModule.getScreenCenterRectangle(this.Width, this.Height);
 
 			ClsModule.g_ClsCOMPort = new ClsCOMPort(ClsModule.g_shtportindex, ClsModule.g_strbaudrate, ClsModule.g_bolopen);
+			ClsModule.g_ClsCOMPort.GetModemID += new DeleGetModemID(this.ClsCOMPort_GetModemID);
+			ClsModule.g_ClsCOMPort.IniSuccess += new DeleIniSuccess(this.ClsCOMPort_IniSuccess);
 			ClsModule.g_frmRecord = new frmRecord();
 			ClsModule.g_ClsCOMPort.InfoTextBox = ClsModule.g_frmRecord.txtRecord;
 		}
@@ -39,6 +47,10 @@ namespace AVLSerialPort
 			this.menuClosePort = new System.Windows.Forms.MenuItem();
 			this.menuSettings = new System.Windows.Forms.MenuItem();
 			this.menuExit = new System.Windows.Forms.MenuItem();
+			this.menuModem = new System.Windows.Forms.MenuItem();
+			this.menuGetModemID = new System.Windows.Forms.MenuItem();
+			this.menuInitialize = new System.Windows.Forms.MenuItem();
+			this.menuIniCommand = new System.Windows.Forms.MenuItem();
 			this.txtCommand = new System.Windows.Forms.TextBox();
 			this.butSend = new System.Windows.Forms.Button();
 			this.statusBar1 = new System.Windows.Forms.StatusBar();
@@ -47,7 +59,8 @@ namespace AVLSerialPort
 			// mainMenu1
 			// 
 			this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-				this.menuPort});
+				this.menuPort,
+				this.menuModem});
 			// 
 			// menuPort
 			// 
@@ -82,6 +95,33 @@ namespace AVLSerialPort
 			this.menuExit.Index = 3;
 			this.menuExit.Text = "E&xit";
 			this.menuExit.Click += new System.EventHandler(this.menuExit_Click);
+			// 
+			// menuModem
+			// 
+			this.menuModem.Index = 1;
+			this.menuModem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+				this.menuGetModemID,
+				this.menuInitialize,
+				this.menuIniCommand});
+			this.menuModem.Text = "&Modem";
+			// 
+			// menuGetModemID
+			// 
+			this.menuGetModemID.Index = 0;
+			this.menuGetModemID.Text = "Get Modem &ID";
+			this.menuGetModemID.Click += new System.EventHandler(this.menuGetModemID_Click);
+			// 
+			// menuInitialize
+			// 
+			this.menuInitialize.Index = 1;
+			this.menuInitialize.Text = "&Initialize";
+			this.menuInitialize.Click += new System.EventHandler(this.menuInitialize_Click);
+			// 
+			// menuIniCommand
+			// 
+			this.menuIniCommand.Index = 2;
+			this.menuIniCommand.Text = "Init &Commands...";
+			this.menuIniCommand.Click += new System.EventHandler(this.menuIniCommand_Click);
 			// 
 			// txtCommand
 			// 
@@ -148,6 +188,46 @@ namespace AVLSerialPort
 		private void menuExit_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
+		}
+
+		private void menuGetModemID_Click(object sender, System.EventArgs e)
+		{
+			ClsModule.g_ClsCOMPort.SendGetModemIDCommand();
+		}
+
+		private void menuInitialize_Click(object sender, System.EventArgs e)
+		{
+			string strfilepath = Application.StartupPath + "\\inicommand.dat";
+			ArrayList alCommands = new ArrayList();
+			if(File.Exists(strfilepath))
+			{
+				foreach(string strLine in File.ReadAllLines(strfilepath))
+					if(strLine.Trim().Length > 0)
+						alCommands.Add(strLine + "\r\n");
+			}
+			if(alCommands.Count == 0)
+			{
+				MessageBox.Show("No initialize command in inicommand.dat!","AVLSerialPort",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				return;
+			}
+			ClsModule.g_ClsCOMPort.StartIniPort((string[])alCommands.ToArray(typeof(string)));
+		}
+
+		private void menuIniCommand_Click(object sender, System.EventArgs e)
+		{
+			if(ClsModule.g_frmIniCommand == null || ClsModule.g_frmIniCommand.IsDisposed)
+				ClsModule.g_frmIniCommand = new frmIniCommand();
+			ClsModule.g_frmIniCommand.Show();
+		}
+
+		private void ClsCOMPort_GetModemID(string modemid)
+		{
+			this.statusBar1.Text = "Modem ID: " + modemid;
+		}
+
+		private void ClsCOMPort_IniSuccess(string modemid)
+		{
+			this.statusBar1.Text = "Initialize succeeded, Modem ID: " + modemid;
 		}
 
 		private void butSend_Click(object sender, System.EventArgs e)
