@@ -164,6 +164,8 @@ namespace AVLSerialPort
 			set
 			{
 				m_TextBox = value;
+				// Receive then runs on the text box's thread, the only one that may scroll it.
+				m_Timer.SynchronizingObject = value;
 			}
 		}
 		public MSComm COMClass
@@ -303,7 +305,8 @@ namespace AVLSerialPort
 			COMPortOutput("AT$GSN\r\n"); //不要用AT$GSN=? 因为SIM340不支持	
 		}
 		/// <summary>
-		/// Runs on a thread-pool thread from System.Timers.Timer. The timer is stopped while a
+		/// Runs from System.Timers.Timer, on the InfoTextBox's thread once that box has a window and
+		/// on a thread-pool thread before. The timer is stopped while a
 		/// chunk is handled, so processing never overlaps; it restarts after, even when handling
 		/// throws.
 		/// </summary>
