@@ -81,13 +81,11 @@ namespace AVLSerialPort
 				return;
 			}
 
-			// Windows paths ignore case, so the existence check and the read address the same
-			// file.
-			g_fInfUpgradeAVL = new FileInfo(Application.StartupPath + "\\upgradeAVL.hex");
+			g_fInfUpgradeAVL = new FileInfo(Application.StartupPath + "\\UpgradeAVL.hex");
 			if(g_fInfUpgradeAVL.Exists)
 				ReadUpgradeFile(Application.StartupPath + "\\UpgradeAVL.hex",out g_strUpgradeInfoAVL);
 
-			g_fInfUpgradeSIM340AVL = new FileInfo(Application.StartupPath + "\\upgradeSIM340AVL.hex");
+			g_fInfUpgradeSIM340AVL = new FileInfo(Application.StartupPath + "\\UpgradeSIM340AVL.hex");
 			if(g_fInfUpgradeSIM340AVL.Exists)
 				ReadUpgradeFile(Application.StartupPath + "\\UpgradeSIM340AVL.hex", out g_strUpgradeInfoSIM340AVL);
 

@@ -23,8 +23,10 @@ namespace AVLSerialPort
 		private System.Windows.Forms.MenuItem menuGetModemID;
 		private System.Windows.Forms.MenuItem menuInitialize;
 		private System.Windows.Forms.MenuItem menuIniCommand;
+		private System.Windows.Forms.MenuItem menuReloadUpgrade;
 		private System.Windows.Forms.TextBox txtCommand;
 		private System.Windows.Forms.Button butSend;
+		private System.Windows.Forms.ProgressBar progressBar1;
 		private System.Windows.Forms.StatusBar statusBar1;
 
 		public frmMain()
@@ -35,6 +37,8 @@ namespace AVLSerialPort
 			ClsModule.g_ClsCOMPort = new ClsCOMPort(ClsModule.g_shtportindex, ClsModule.g_strbaudrate, ClsModule.g_bolopen);
 			ClsModule.g_ClsCOMPort.GetModemID += new DeleGetModemID(this.ClsCOMPort_GetModemID);
 			ClsModule.g_ClsCOMPort.IniSuccess += new DeleIniSuccess(this.ClsCOMPort_IniSuccess);
+			ClsModule.g_ClsCOMPort.UpgradeStepForward += new DeleUpgradeStepForward(this.ClsCOMPort_UpgradeStepForward);
+			ClsModule.g_ClsCOMPort.UpgradeFinished += new DeleUpgradeFinished(this.ClsCOMPort_UpgradeFinished);
 			ClsModule.g_frmRecord = new frmRecord();
 			ClsModule.g_ClsCOMPort.InfoTextBox = ClsModule.g_frmRecord.txtRecord;
 		}
@@ -51,8 +55,10 @@ namespace AVLSerialPort
 			this.menuGetModemID = new System.Windows.Forms.MenuItem();
 			this.menuInitialize = new System.Windows.Forms.MenuItem();
 			this.menuIniCommand = new System.Windows.Forms.MenuItem();
+			this.menuReloadUpgrade = new System.Windows.Forms.MenuItem();
 			this.txtCommand = new System.Windows.Forms.TextBox();
 			this.butSend = new System.Windows.Forms.Button();
+			this.progressBar1 = new System.Windows.Forms.ProgressBar();
 			this.statusBar1 = new System.Windows.Forms.StatusBar();
 			this.SuspendLayout();
 			// 
@@ -102,7 +108,8 @@ namespace AVLSerialPort
 			this.menuModem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 				this.menuGetModemID,
 				this.menuInitialize,
-				this.menuIniCommand});
+				this.menuIniCommand,
+				this.menuReloadUpgrade});
 			this.menuModem.Text = "&Modem";
 			// 
 			// menuGetModemID
@@ -123,6 +130,12 @@ namespace AVLSerialPort
 			this.menuIniCommand.Text = "Init &Commands...";
 			this.menuIniCommand.Click += new System.EventHandler(this.menuIniCommand_Click);
 			// 
+			// menuReloadUpgrade
+			// 
+			this.menuReloadUpgrade.Index = 3;
+			this.menuReloadUpgrade.Text = "&Reload Upgrade Files";
+			this.menuReloadUpgrade.Click += new System.EventHandler(this.menuReloadUpgrade_Click);
+			// 
 			// txtCommand
 			// 
 			this.txtCommand.Location = new System.Drawing.Point(8, 10);
@@ -139,6 +152,13 @@ namespace AVLSerialPort
 			this.butSend.Text = "Send";
 			this.butSend.Click += new System.EventHandler(this.butSend_Click);
 			// 
+			// progressBar1
+			// 
+			this.progressBar1.Location = new System.Drawing.Point(8, 40);
+			this.progressBar1.Name = "progressBar1";
+			this.progressBar1.Size = new System.Drawing.Size(444, 16);
+			this.progressBar1.TabIndex = 3;
+			// 
 			// statusBar1
 			// 
 			this.statusBar1.Location = new System.Drawing.Point(0, 68);
@@ -152,6 +172,7 @@ namespace AVLSerialPort
 			this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
 			this.ClientSize = new System.Drawing.Size(460, 90);
 			this.Controls.Add(this.statusBar1);
+			this.Controls.Add(this.progressBar1);
 			this.Controls.Add(this.butSend);
 			this.Controls.Add(this.txtCommand);
 			this.Menu = this.mainMenu1;
@@ -218,6 +239,24 @@ namespace AVLSerialPort
 			if(ClsModule.g_frmIniCommand == null || ClsModule.g_frmIniCommand.IsDisposed)
 				ClsModule.g_frmIniCommand = new frmIniCommand();
 			ClsModule.g_frmIniCommand.Show();
+		}
+
+		private void menuReloadUpgrade_Click(object sender, System.EventArgs e)
+		{
+			ClsModule.ReReadUpgradeFile();
+		}
+
+		private void ClsCOMPort_UpgradeStepForward(int total, int current, string info)
+		{
+			this.progressBar1.Maximum = total;
+			this.progressBar1.Value = current;
+			this.statusBar1.Text = "Upgrading: line " + current + " of " + total;
+		}
+
+		private void ClsCOMPort_UpgradeFinished()
+		{
+			this.progressBar1.Value = 0;
+			this.statusBar1.Text = "Upgrade finished";
 		}
 
 		private void ClsCOMPort_GetModemID(string modemid)
