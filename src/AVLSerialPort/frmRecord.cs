@@ -38,7 +38,14 @@ namespace AVLSerialPort
 			this.Name = "frmRecord";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Record";
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.frmRecord_Closing);
 			this.ResumeLayout(false);
+		}
+
+		private void frmRecord_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			// ClsCOMPort writes into txtRecord for as long as the program runs.
+			e.Cancel = true;
 		}
 	}
 }
