@@ -306,9 +306,8 @@ namespace AVLSerialPort
 		}
 		/// <summary>
 		/// Runs from System.Timers.Timer, on the InfoTextBox's thread once that box has a window and
-		/// on a thread-pool thread before. The timer is stopped while a
-		/// chunk is handled, so processing never overlaps; it restarts after, even when handling
-		/// throws.
+		/// on a thread-pool thread before. The timer is stopped while a chunk is handled, so
+		/// processing never overlaps; it restarts after, even when handling throws.
 		/// </summary>
 		public void Receive(object obj,System.Timers.ElapsedEventArgs e)
 		{

@@ -258,15 +258,9 @@ namespace AVLSerialPort
 				return;
 
 			System.Collections.ArrayList alLines = new System.Collections.ArrayList();
-			StreamReader sr = new StreamReader(strfilepath);
-			string strLine;
-			while((strLine = sr.ReadLine()) != null)
-			{
-				strLine = strLine.Trim().TrimStart(':');
-				if(strLine.Length > 0)
-					alLines.Add(strLine);
-			}
-			sr.Close();
+			foreach(string strLine in File.ReadAllLines(strfilepath))
+				if(strLine.Trim().Length > 0)
+					alLines.Add(strLine.Trim().TrimStart(':'));
 			strUpgradeInfo = (string[])alLines.ToArray(typeof(string));
 		}
 

@@ -30,7 +30,9 @@ namespace MSCommLib
 		private const int PORTNOTEXIST = -2146820286;
 		private static readonly Encoding m_Encoding = Encoding.GetEncoding(28591);
 
-		private FileStream m_Stream;
+		// One stream a direction: Mono's FileStream is not safe to read and write from two threads.
+		private FileStream m_Input;
+		private FileStream m_Output;
 		private Thread m_Reader;
 		private StringBuilder m_sbInput = new StringBuilder();
 
@@ -61,18 +63,19 @@ namespace MSCommLib
 		{
 			get
 			{
-				return m_Stream != null;
+				return m_Input != null;
 			}
 			set
 			{
-				if(value && m_Stream == null)
+				if(value && m_Input == null)
 				{
 					string strDevice = Environment.GetEnvironmentVariable("COM" + CommPort);
 					if(strDevice == null)
 						strDevice = "/dev/ttyS" + (CommPort - 1);
 					try
 					{
-						m_Stream = new FileStream(strDevice, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+						m_Output = new FileStream(strDevice, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+						m_Input = new FileStream(strDevice, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
 					}
 					catch(IOException)
 					{
@@ -82,12 +85,13 @@ namespace MSCommLib
 					m_Reader.IsBackground = true;
 					m_Reader.Start();
 				}
-				else if(!value && m_Stream != null)
+				else if(!value && m_Input != null)
 				{
-					FileStream fs = m_Stream;
-					m_Stream = null;
+					FileStream fs = m_Input;
+					m_Input = null;
 					m_Reader.Join();
 					fs.Close();
+					m_Output.Close();
 					lock(m_sbInput)
 						m_sbInput.Length = 0;
 				}
@@ -126,24 +130,24 @@ namespace MSCommLib
 		{
 			set
 			{
-				if(m_Stream == null)
+				if(m_Input == null)
 					throw new InvalidOperationException("Port is closed");
 				byte[] byt = value as byte[];
 				if(byt == null)
 					byt = m_Encoding.GetBytes(value.ToString());
-				m_Stream.Write(byt, 0, byt.Length);
-				m_Stream.Flush();
+				m_Output.Write(byt, 0, byt.Length);
+				m_Output.Flush();
 			}
 		}
 
 		private void ReadDevice()
 		{
-			FileStream fs = m_Stream;
+			FileStream fs = m_Input;
 			PollFd[] fds = new PollFd[1];
 			fds[0].fd = (int)fs.SafeFileHandle.DangerousGetHandle();
 			fds[0].events = 1;	// POLLIN
 			byte[] byt = new byte[4096];
-			while(m_Stream == fs)
+			while(m_Input == fs)
 			{
 				if(poll(fds, 1, 100) <= 0)
 					continue;
