@@ -51,6 +51,8 @@ namespace AVLSerialPort.Tests
 
 			config.ChildWrite("List", "Head", "h");
 			Assert.Equal(new string[] { "h", "5", "4" }, config.ReadNodes("List", "*"));
+			config.ChildWrite("New", "Child", "c");
+			Assert.Equal("c", config.Read("New", "Child", "none"));
 		}
 
 		[Fact]

@@ -139,7 +139,12 @@ namespace System.Configuration.MyConfig
 		public void ChildWrite(string key,string Childkey,string value)
 		{ 
 			XmlNode xn =doc.DocumentElement.SelectSingleNode(key);
-			// The key node must already exist; unlike Write, this method does not create it.
+			// A missing key node is added under the root first, as WriteNodes does.
+			if(xn==null)
+			{
+				xn = doc.CreateNode(XmlNodeType.Element,key,"");
+				doc.DocumentElement.AppendChild(xn);
+			}
 			XmlNode Childxn = xn.SelectSingleNode(Childkey);
 			if(Childxn != null)
 				Childxn.InnerText=value;
@@ -205,9 +210,7 @@ namespace System.Configuration.MyConfig
 		//在DataGrid，TreeView，ListView中显示配置文件
 		public XmlNodeList NodeRead()
 		{
-			// Index 1 assumes the XML declaration is child 0 and the root comes next; a file
-			// without a declaration would break that assumption.
-			XmlNode xn=doc.ChildNodes[1];//指定点
+			XmlNode xn=doc.DocumentElement;//指定点
 			XmlNodeList xnl = xn.ChildNodes;
 			return xnl;
 		}
