@@ -317,14 +317,13 @@ namespace AVLSerialPort
 			{
 				m_Timer.Stop();
 				str = m_MSComm.Input.ToString();
-				AddInfoToTextBox(str);
-				// The accumulated buffer is upper-cased, so every reply match below is
-				// case-insensitive against upper-case constants.
-				m_strReceived+=str.ToUpper();
-
-				
 				try
 				{	
+					AddInfoToTextBox(str);
+					// The accumulated buffer is upper-cased, so every reply match below is
+					// case-insensitive against upper-case constants.
+					m_strReceived+=str.ToUpper();
+
 					if(m_bolIniNow)
 					{						
 						if( m_strReceived.IndexOf(RETURNOK) != -1 )
@@ -349,6 +348,7 @@ namespace AVLSerialPort
 				catch(Exception err)
 				{
 					Debug.WriteLine(err.Message);
+					m_strReceived="";
 				}
 				
 				m_Timer.Start();
@@ -394,6 +394,7 @@ namespace AVLSerialPort
 								.Length,
 								Temp_int2-Temp_int-"AT$GSN\r\n".Length).Replace("\r\n","");								
 							m_modemid = strReturnModemID;
+							m_bolGetModemIDNow=false;
 							if(m_GetModemID!=null)
 								m_GetModemID(strReturnModemID);							
 							m_strLeft="";
@@ -419,7 +420,9 @@ namespace AVLSerialPort
 				{
 					if(ClsModule.g_bolAutoSendEnter)
 						COMPortOutput("\r\n");
-					m_strReceived="";
+					// A '%' frame in the same text is still parsed below.
+					if(intSharpIndex==-1)
+						m_strReceived="";
 				}
 				if(intSharpIndex!=-1)
 				{
@@ -428,7 +431,8 @@ namespace AVLSerialPort
 					intEnterIndex = m_strReceived.IndexOf("\r\n",intSharpIndex);
 					if(intEnterIndex != -1)
 					{
-						m_strLeft = "";
+						// What follows the frame's line end waits for the next read.
+						m_strLeft = m_strReceived.Substring(intEnterIndex+2);
 						// A frame is '%' + 2 hex length digits N + 2 more characters + N payload
 						// characters + 2 mode hex + 2 checksum hex, ending at CRLF; its total
 						// length must be N + 6.
@@ -497,7 +501,7 @@ namespace AVLSerialPort
 							m_strReceived="";
 					}
 					else
-						m_strLeft = m_strReceived;
+						m_strLeft = m_strReceived.Substring(intSharpIndex);
 					m_strReceived="";
 				}
 				// This clear runs last on every path, so unmatched text that was not copied to

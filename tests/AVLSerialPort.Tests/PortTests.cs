@@ -29,8 +29,16 @@ namespace AVLSerialPort.Tests
 				ClsModule.g_bolautosave = false;
 				pair.UnitSend("two\r\n");
 				SerialPair.Wait(() => txtRecord.Text.EndsWith("two\r\n"));
+				// A save file in a folder that does not exist does not stop the receiving.
+				ClsModule.g_bolautosave = true;
+				ClsModule.g_strsavefile = Path.Combine(Path.GetRandomFileName(), "Record.txt");
+				pair.UnitSend("three\r\n");
+				Thread.Sleep(300);
+				ClsModule.g_bolautosave = false;
+				pair.UnitSend("four\r\n");
+				SerialPair.Wait(() => txtRecord.Text.EndsWith("four\r\n"));
 
-				Assert.Matches("^" + TIME + "one\r\n" + TIME + "two\r\n$", txtRecord.Text);
+				Assert.Matches("^" + TIME + "one\r\n" + TIME + "two\r\nthree\r\nfour\r\n$", txtRecord.Text);
 				Assert.Matches("^" + TIME + "one\r\n" + TIME + "$", File.ReadAllText(strSaveFile));
 				File.Delete(strSaveFile);
 			}

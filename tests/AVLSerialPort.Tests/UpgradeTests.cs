@@ -53,6 +53,22 @@ namespace AVLSerialPort.Tests
 		}
 
 		[Fact]
+		public void Upgrade_FrameFoundAfterNoiseAndInOneReadWithAModePrompt()
+		{
+			using(SerialPair pair = new SerialPair())
+			{
+				ClsModule.g_strUpgradeInfoAVL = new string[] { "0A0B" };
+				ClsModule.g_bolAutoSendEnter = false;
+				pair.UnitSend("%Z\r\n");
+				Thread.Sleep(300);
+				pair.UnitSend("MODE.\r\n%0008ED\r\n");
+				Thread.Sleep(300);
+				pair.UnitSend("$010000\r\n");
+				Assert.StartsWith("$FFFF000002", pair.UnitRead("$FFFF000002"));
+			}
+		}
+
+		[Fact]
 		public void ReReadUpgradeFile_ReadsAChangedImageAgain()
 		{
 			// As Main leaves them: every image's FileInfo, with its times read, present or not.
