@@ -139,11 +139,11 @@ namespace System.Configuration.MyConfig
 		public void ChildWrite(string key,string Childkey,string value)
 		{ 
 			XmlNode xn =doc.DocumentElement.SelectSingleNode(key);
-			// A missing key node is added under the root first, as WriteNodes does.
+			// A missing key node is added first, as Write(key) adds it.
 			if(xn==null)
 			{
-				xn = doc.CreateNode(XmlNodeType.Element,key,"");
-				doc.DocumentElement.AppendChild(xn);
+				Write(key);
+				xn = doc.DocumentElement.SelectSingleNode(key);
 			}
 			XmlNode Childxn = xn.SelectSingleNode(Childkey);
 			if(Childxn != null)
