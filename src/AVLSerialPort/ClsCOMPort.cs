@@ -372,11 +372,11 @@ namespace AVLSerialPort
 				intReturnIndex = m_strReceived.IndexOf("OK\r\n");
 				intModeIndex = m_strReceived.IndexOf("MODE.");
 							
-				int Temp_int3=m_strReceived.IndexOf(RETURNERROR);
+				int intErrorIndex=m_strReceived.IndexOf(RETURNERROR);
 					
 				if(m_bolGetModemIDNow)
 				{
-					if(Temp_int3!=-1)
+					if(intErrorIndex!=-1)
 					{
 						m_strReceived="";
 						m_bolGetModemIDNow=false;
@@ -384,15 +384,15 @@ namespace AVLSerialPort
 					}
 					// The ID is the text between the echoed command and the next OK, with all
 					// CRLFs removed; until OK arrives the whole buffer is carried over.
-					int Temp_int=m_strReceived.IndexOf("AT$GSN\r\n");					
-					if(Temp_int!=-1)
+					int intCommandIndex=m_strReceived.IndexOf("AT$GSN\r\n");					
+					if(intCommandIndex!=-1)
 					{
-						int Temp_int2=m_strReceived.IndexOf("OK\r\n",Temp_int);
-						if(Temp_int2!=-1)
+						int intOKIndex=m_strReceived.IndexOf("OK\r\n",intCommandIndex);
+						if(intOKIndex!=-1)
 						{
-							string strReturnModemID=m_strReceived.Substring(Temp_int+"AT$GSN\r\n"
+							string strReturnModemID=m_strReceived.Substring(intCommandIndex+"AT$GSN\r\n"
 								.Length,
-								Temp_int2-Temp_int-"AT$GSN\r\n".Length).Replace("\r\n","");								
+								intOKIndex-intCommandIndex-"AT$GSN\r\n".Length).Replace("\r\n","");								
 							m_modemid = strReturnModemID;
 							m_bolGetModemIDNow=false;
 							if(m_GetModemID!=null)
@@ -433,28 +433,28 @@ namespace AVLSerialPort
 					{
 						// What follows the frame's line end waits for the next read.
 						m_strLeft = m_strReceived.Substring(intEnterIndex+2);
-						// A frame is '%' + 2 hex length digits N + 2 more characters + N payload
-						// characters + 2 mode hex + 2 checksum hex, ending at CRLF; its total
-						// length must be N + 6.
+						// A frame is '%' + 2 hex length digits N + N payload characters + 2 mode
+						// hex + 2 checksum hex, ending at CRLF; after the '%' its length must be
+						// N + 6.
 						strLine = m_strReceived.Substring(intSharpIndex+1,intEnterIndex-intSharpIndex-1);
 						
 						if( !ClsModule.IncludeUnicode(strLine) )
 						{
 							// The first two characters give N in hex, for example "0A" means 10
 							// payload characters and a 16-character frame.
-							int Temp_int = Convert.ToInt32(strLine.Substring(0,2),16);
-							if(strLine.Length == Temp_int +6)	
+							int intLength = Convert.ToInt32(strLine.Substring(0,2),16);
+							if(strLine.Length == intLength +6)	
 							{
-								string Temp_output = strLine.Substring(4+Temp_int,2);
-								int Temp_int2 = 0;
+								string strChecksum = strLine.Substring(4+intLength,2);
+								int intSum = 0;
 								for(int i=0;i<strLine.Length-2;i++)
-									Temp_int2 += Convert.ToChar(strLine.Substring(i,1));   //37 is '%'
+									intSum += Convert.ToChar(strLine.Substring(i,1));   //37 is '%'
 								// The checksum is the low byte of the sum of all characters before
 								// it, counting the leading '%' (37).
-								int Temp_check_byt = (37+Temp_int2)%256;
-								if(Temp_check_byt == Convert.ToInt32(Temp_output,16))
+								int intCheckByte = (37+intSum)%256;
+								if(intCheckByte == Convert.ToInt32(strChecksum,16))
 								{	
-									string strMODE=strLine.Substring(2+Temp_int,2);		
+									string strMODE=strLine.Substring(2+intLength,2);		
 
 									// Only a frame that passes the checksum and carries a known
 									// mode code enters upgrade mode and picks which firmware table
@@ -519,8 +519,8 @@ namespace AVLSerialPort
 					{			
 						// Upgrade replies are '$' + 2-digit code and end at CRLF; code 01 carries
 						// a 4-hex-digit line number the device wants next.
-						string temp=m_strReceived.Substring(intDollarIndex+1,2);
-						switch (temp)
+						string strCode=m_strReceived.Substring(intDollarIndex+1,2);
+						switch (strCode)
 						{							
 							case "01"://recive upgrade string request
 								string str = m_strReceived.Substring(intDollarIndex+3,4);
@@ -680,25 +680,25 @@ namespace AVLSerialPort
 			Debug.WriteLine(strHead);
 
 
-			byte[] prebyte = System.Text.Encoding.ASCII.GetBytes(strHead);
+			byte[] bytHead = System.Text.Encoding.ASCII.GetBytes(strHead);
 			
-			int Temp_int = 0;
-			for(int i=0;i<prebyte.Length;i++)
-				Temp_int+= prebyte[i];
+			int intSum = 0;
+			for(int i=0;i<bytHead.Length;i++)
+				intSum+= bytHead[i];
 
 			for(int i=0;i<byt.Length;i++)
-				Temp_int+=byt[i];
-			byte[] byt2 = new byte[prebyte.Length+byt.Length+2]; 
-			System.Array.Copy(prebyte,byt2,prebyte.Length);
-			System.Array.Copy(byt,0,byt2,prebyte.Length,byt.Length);
+				intSum+=byt[i];
+			byte[] bytPacket = new byte[bytHead.Length+byt.Length+2]; 
+			System.Array.Copy(bytHead,bytPacket,bytHead.Length);
+			System.Array.Copy(byt,0,bytPacket,bytHead.Length,byt.Length);
 			// The checksum is the low byte of the sum of the header bytes and the data bytes,
 			// written as two lower-case hex characters.
-			string ConvertTo16 = Convert.ToString(Temp_int%256,16).PadLeft(2,'0');
-			byte[] byt3 = System.Text.Encoding.ASCII.GetBytes(ConvertTo16);
-			byt2[byt2.Length-2]=byt3[0];
-			byt2[byt2.Length-1]=byt3[1];
+			string strChecksum = Convert.ToString(intSum%256,16).PadLeft(2,'0');
+			byte[] bytChecksum = System.Text.Encoding.ASCII.GetBytes(strChecksum);
+			bytPacket[bytPacket.Length-2]=bytChecksum[0];
+			bytPacket[bytPacket.Length-1]=bytChecksum[1];
 
-			return byt2;
+			return bytPacket;
 		}
 		public bool OpenCOMPort()
 		{
