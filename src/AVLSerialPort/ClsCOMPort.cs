@@ -116,7 +116,7 @@ namespace AVLSerialPort
             }
         }
 
-		protected ClsCOMPort.EnumUpgradeVersion m_updVersion = ClsCOMPort.EnumUpgradeVersion.AVL;
+		protected EnumUpgradeVersion m_updVersion = EnumUpgradeVersion.AVL;
 		protected bool m_bolLastIs0D0A = true;
 
 		public string[] IniString
@@ -213,10 +213,9 @@ namespace AVLSerialPort
 				catch(COMException err)
 				{			
 					m_bolopen=false;
-					int errorint = err.ErrorCode;
-					switch (errorint)
+					switch (err.ErrorCode)
 					{
-							//The system could not seem to find cpecipy port.
+							//The system could not find the specified port.
 						case -2146820286:  // Such port doesn't exist
 						MessageBox.Show("Port not exist!","AVLSerialPort",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 							break; 
@@ -311,7 +310,7 @@ namespace AVLSerialPort
 		/// </summary>
 		public void Receive(object obj,System.Timers.ElapsedEventArgs e)
 		{
-			string str,str1="";
+			string str;
 
 			if( m_MSComm.InBufferCount>0 )
 			{
@@ -364,12 +363,8 @@ namespace AVLSerialPort
 
 			if(!m_bolUpgrade)
 			{
-				int intSharpIndex,intModeIndex,intReturnIndex,intDollarIndex;
+				int intSharpIndex,intModeIndex;
 				intSharpIndex = m_strReceived.IndexOf("%");
-				intReturnIndex = m_strReceived.IndexOf("*");
-				
-				intDollarIndex = m_strReceived.IndexOf("$");
-				intReturnIndex = m_strReceived.IndexOf("OK\r\n");
 				intModeIndex = m_strReceived.IndexOf("MODE.");
 							
 				int intErrorIndex=m_strReceived.IndexOf(RETURNERROR);
@@ -717,8 +712,7 @@ namespace AVLSerialPort
 			}
 			catch(COMException err)
 			{
-				int errorint = err.ErrorCode;
-				switch (errorint)
+				switch (err.ErrorCode)
 				{
 					case -2146820286:  // Such port doesn't exist
 						MessageBox.Show("Port not exist!You can't use this port now!","AVLSerialPort",MessageBoxButtons.OK,MessageBoxIcon.Warning);
