@@ -114,13 +114,13 @@ namespace AVLSerialPort
 				fs.Close();
 			}
 
-			System.IO.StreamReader sw = new System.IO.StreamReader(strfilepath);
-			string newlineall = sw.ReadToEnd();
+			System.IO.StreamReader sr = new System.IO.StreamReader(strfilepath);
+			string newlineall = sr.ReadToEnd();
 
 			// Assigning Text raises TextChanged. m_bolonload is still true here, so the loaded
 			// contents are not counted as an unsaved edit.
 			this.txtIniCommand.Text = newlineall;
-			sw.Close();
+			sr.Close();
 
 			m_bolonload = false;
 		}

@@ -56,19 +56,19 @@ namespace System.Configuration.MyConfig
 				return defaultvalue;
 		}
 		//写入配置项（带子结点）
-		public void Write(string key,string childkey,string defaultvalue)
+		public void Write(string key,string childkey,string value)
 		{ 
 			XmlNode xn =doc.DocumentElement.SelectSingleNode(key);
 			if(xn!=null)//如果已存在就修改值
 			{ 
 				XmlNode childxn=xn.SelectSingleNode(childkey);
 				if(childxn!=null)
-					childxn.InnerText=defaultvalue;
+					childxn.InnerText=value;
 				else
 				{
 					//如果没有则增加一段
 					XmlNode newxn= doc.CreateNode(XmlNodeType.Element,childkey,"");
-					newxn.InnerText=defaultvalue;
+					newxn.InnerText=value;
 					xn.AppendChild(newxn);
 				}
 			}
@@ -78,7 +78,7 @@ namespace System.Configuration.MyConfig
 				doc.DocumentElement.AppendChild(newxn);
 				//添加子字段
 				XmlNode childxn= doc.CreateNode(XmlNodeType.Element,childkey,"");
-				childxn.InnerText=defaultvalue;
+				childxn.InnerText=value;
 				newxn.AppendChild(childxn);
 			}
 		}
@@ -157,7 +157,7 @@ namespace System.Configuration.MyConfig
 			}
 		}
 		//读取指定子节点的值
-		public string Read(string key,string Childkey,string value)
+		public string Read(string key,string Childkey,string defaultvalue)
 		{
 			XmlNode xn =doc.DocumentElement.SelectSingleNode(key);
 			if( xn != null)
@@ -166,10 +166,10 @@ namespace System.Configuration.MyConfig
 				if(childNode != null)
 					return childNode.InnerText;
 				else
-					return value;
+					return defaultvalue;
 			}
 			else
-				return value;
+				return defaultvalue;
 		}
 		//如下操作可以读取多个结点和值
 		//读取指定结点下的所有指定子节点(只到最后一级的结点名)
